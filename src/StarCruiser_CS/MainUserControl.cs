@@ -706,7 +706,7 @@ namespace StarCruiser
 		void verb_zlp()
 		{
 			if (cp > 2)
-				szActionDescription += "Nothing happens.";
+				szActionDescription += "Nothing happens.\n";
 			else if (cp == 2)
 			{
 				szActionDescription += "Ok\n";
@@ -1199,6 +1199,7 @@ namespace StarCruiser
 
 					f.Close();
 
+					textBox1.Visibility = Visibility.Visible;
 					show_room();
 
 					InvalidateVisual();
