@@ -171,7 +171,7 @@ namespace StarCruiser
 
 				// room text
 				bool bonce = false;
-				int glc = 0; // gl = "global" for longest line wrapping
+				int line_length = 0; // length of the current line, for wrapping
 				for (int i = 1; i < ob.Length; i++)
 					if (ob[i].room == cp)
 					{ // object is in room
@@ -181,14 +181,14 @@ namespace StarCruiser
 							bonce = true;
 						}
 						// hopeless text wrap work arounds
-						if (ob[i].name.Length + glc > 77)
+						if (ob[i].name.Length + line_length > 77)
 						{
 							szRoomDescription += "\n";
-							glc = 0;
+							line_length = 0;
 						}
 
 						szRoomDescription += ob[i].name + ".  ";
-						glc += ob[i].name.Length + 3;
+						line_length += ob[i].name.Length + 3;
 					}
 				// exit text
 				bonce = false;
@@ -1018,26 +1018,26 @@ namespace StarCruiser
 		{
 			szActionDescription += "You are currently holding the following:\n";
 
-			bool bnone = false;
-			int glc = 0;
+			bool holding_any = false;
+			int line_length = 0;
 			for (int i = 0; i < ob.Length; i++)
 				if (ob[i].room == 24)
 				{	// obj is in inventory
-					bnone = true;
+					holding_any = true;
 
 					// hopeless text wrap work arounds
-					if (ob[i].name.Length + glc > 77)
+					if (ob[i].name.Length + line_length > 77)
 					{
 						szActionDescription += "\n";
-						glc = 0;
+						line_length = 0;
 					}
 
 					// print item in inventory
 					szActionDescription += ob[i].name + ".  ";
-					glc += ob[i].name.Length + 3;
+					line_length += ob[i].name.Length + 3;
 				}
 
-			if (!bnone)
+			if (!holding_any)
 				szActionDescription += "Nothing at all";
 			szActionDescription += "\n";
 		}
