@@ -309,12 +309,12 @@ namespace StarCruiser
 				else
 				{
 					// get input
-					int calc_verb;
-					NounType calc_noun;
+					int verb;
+					NounType noun;
 
-					if (input_command(cmd, out calc_verb, out calc_noun))
+					if (input_command(cmd, out verb, out noun))
 					{
-						do_command(calc_verb, calc_noun);
+						do_command(verb, noun);
 					}
 				}
 
