@@ -49,7 +49,7 @@ namespace StarCruiser
 		private adventure_object[] ob;
 
 		private int cp = 1;				// cp for current room position
-		private int turnsRemaining = 0;	// tr for turns remaining with self destruct sequence enabled
+		private int turnsRemaining = 0;	// turns remaining with self destruct sequence enabled
 		private bool mode2 = false;		// true while the button panel is in use
 
 		// words of the last command as typed
