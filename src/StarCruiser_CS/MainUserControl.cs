@@ -1178,23 +1178,15 @@ namespace StarCruiser
 				}
 				try
 				{
-					string line;
-
 					for (int i = 0; i < ob.Length; i++)
 					{
-						line = f.ReadLine();
-						ob[i].room = int.Parse(line);
+						ob[i].room = int.Parse(f.ReadLine());
 					}
-					line = f.ReadLine();
-					p[4].exit[1] = int.Parse(line);
-					line = f.ReadLine();
-					p[11].exit[1] = int.Parse(line);
-					line = f.ReadLine();
-					p[19].exit[2] = int.Parse(line);
-					line = f.ReadLine();
-					cp = int.Parse(line);
-					line = f.ReadLine();
-					turnsRemaining = int.Parse(line);
+					p[4].exit[1] = int.Parse(f.ReadLine());
+					p[11].exit[1] = int.Parse(f.ReadLine());
+					p[19].exit[2] = int.Parse(f.ReadLine());
+					cp = int.Parse(f.ReadLine());
+					turnsRemaining = int.Parse(f.ReadLine());
 
 					f.Close();
 
