@@ -29,8 +29,7 @@ namespace StarCruiser
 
         private void AboutMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            AboutBox aboutBox = new AboutBox();
-            aboutBox.ShowDialog();
+            new AboutBox().ShowDialog();
         }
     }
 }
